@@ -272,6 +272,10 @@ public class AISolider : MonoBehaviour {
 	}
 	
 	void ApplyDamage(int damage) {
+		if(isDead)
+			return;
+		isDead = true;
+		
 		GameObject obj = (GameObject) Instantiate(objDead, transform.position,transform.rotation);
 		CopyTransformsRecurse(transform, obj.transform);
 		Destroy(gameObject);

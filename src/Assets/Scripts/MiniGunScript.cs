@@ -98,7 +98,6 @@ public class MiniGunScript : MonoBehaviour {
                 float scale = Random.Range(FlashSize / 2, FlashSize);
                 Flash.transform.localScale = new Vector3(scale, scale, scale);
             }
-            nextFireTime += fireRate;
 
         }
     }

@@ -35,7 +35,7 @@ public class MissileScript : MonoBehaviour {
         {
             SpawEnemy.numMissileActive--;
         }
-        Destroy(gameObject, time);        
+        Destroy(gameObject);        
     }
 	
 	// Update is called once per frame
