@@ -273,8 +273,8 @@ public static class Game
         prefabs["zipCar2"] = Engine.Prefab(zipCar2);
 
         var tankDead = new GameObject("tank_dead");
-        Box<Rigidbody>(Child(tankDead, "Car_Body"), new Vector3(0, 1, 0), new Vector3(3, 2, 6)).mass = 500;
-        Box<Rigidbody>(Child(tankDead, "Turret", new Vector3(0, 2.5f, 0)), Vector3.zero, new Vector3(2, 1, 2)).mass = 500;
+        Box<Rigidbody>(Child(tankDead, "Car_Body"), new Vector3(0, 0.75f, 0), new Vector3(3, 1.5f, 6)).mass = 500;
+        Box<Rigidbody>(Child(tankDead, "Turret", new Vector3(0, 2.5f, 0)), Vector3.zero, new Vector3(2, 0.8f, 2)).mass = 500;
         GameObject tank = Vehicle("tank", new Vector3(3, 2.5f, 6), "Enemy");
         AITank tankAI = tank.AddComponent<AITank>();
         tankAI.turret = Child(tank, "Turret", new Vector3(0, 2, 0));
@@ -286,15 +286,15 @@ public static class Game
         prefabs["tank"] = Engine.Prefab(tank);
 
         var apache = new GameObject("apache");
-        ApacheAI heli = Box<ApacheAI>(apache, Vector3.zero, new Vector3(3, 3, 10), "Plane");
+        ApacheAI heli = Box<ApacheAI>(apache, Vector3.zero, new Vector3(8, 3, 8), "Plane");
         heli.model = Child(apache, "Model").transform;
         heli.mainRotor = Child(heli.model.gameObject, "MainRotor", new Vector3(0, 1.5f, 0)).transform;
         heli.tailRotor = Child(heli.model.gameObject, "TailRotor", new Vector3(0, 0.5f, -5)).transform;
-        heli.gun = Gun(apache, new Vector3(0, -1, 3), prefabs["bullet"], 0.05f);
+        heli.gun = Gun(apache, new Vector3(0, 0, 3), prefabs["bullet"], 0.05f);
         heli.effectExplosion = prefabs["explosion"];
         prefabs["apache"] = Engine.Prefab(apache);
 
-        prefabs["aircraft"] = Plane("aircraft", new Vector3(10, 3, 12));
+        prefabs["aircraft"] = Plane("aircraft", new Vector3(12, 3, 12));
         prefabs["tu95"] = Plane("tu95", new Vector3(40, 6, 40));
 
         var missile = new GameObject("missile");

@@ -33,6 +33,7 @@ namespace UnityEngine
         public bool useGravity = true;
         public bool freezeRotation;
         internal Vector3 angularVelocity;
+        internal bool stepped;
 
         public void AddForce(Vector3 force) { velocity += force / mass * Time.deltaTime; }
         public void AddTorque(Vector3 torque) { angularVelocity += torque / mass * Time.deltaTime; }
@@ -106,6 +107,22 @@ namespace UnityEngine
             return true;
         }
 
+        // A new contact between the body's box and another sends OnCollisionEnter to both; the boxes that a body
+        // stands in before its first step are taken as touching already.
+        static void Contact(Collider own, Collider other)
+        {
+            if (contacts.Contains((other, own)) || !contacts.Add((own, other)) || !Stepped(own) || !Stepped(other)) return;
+            foreach (var (to, with) in new[] { (own.gameObject, other.gameObject), (other.gameObject, own.gameObject) })
+                foreach (MonoBehaviour behaviour in to.components.OfType<MonoBehaviour>().ToList())
+                    behaviour.Call("OnCollisionEnter", new Collision { gameObject = with });
+        }
+
+        static bool Stepped(Collider c)
+        {
+            Rigidbody body = c.GetComponent<Rigidbody>();
+            return !body || body.stepped;
+        }
+
         internal static void Step(float dt)
         {
             List<Collider> colliders = Colliders().ToList();
@@ -120,22 +137,20 @@ namespace UnityEngine
                 Collider hit = null;
                 float first = 1;
                 int hitAxis = 0;
-                if (own)
-                    foreach (Collider c in colliders.Where(c => c.gameObject != body.gameObject))
-                    {
-                        float t = Enter(own.transform.position + own.center, move, c.min - own.size / 2, c.max + own.size / 2, out int axis);
-                        if (t < 0 || t > first) continue;
-                        first = t;
-                        hit = c;
-                        hitAxis = axis;
-                    }
+                foreach (Collider c in own ? colliders.Where(c => c.gameObject != body.gameObject) : Enumerable.Empty<Collider>())
+                {
+                    if (Touch(own, c)) Contact(own, c);
+                    float t = Enter(own.transform.position + own.center, move, c.min - own.size / 2, c.max + own.size / 2, out int axis);
+                    if (t < 0 || t > first) continue;
+                    first = t;
+                    hit = c;
+                    hitAxis = axis;
+                }
+                body.stepped = true;
                 body.transform.position += move * first;
                 if (hit == null) continue;
                 body.velocity[hitAxis] = 0;
-                if (contacts.Contains((hit, own)) || !contacts.Add((own, hit))) continue;
-                foreach (var (to, other) in new[] { (own.gameObject, hit.gameObject), (hit.gameObject, own.gameObject) })
-                    foreach (MonoBehaviour behaviour in to.components.OfType<MonoBehaviour>().ToList())
-                        behaviour.Call("OnCollisionEnter", new Collision { gameObject = other });
+                Contact(own, hit);
             }
         }
     }

@@ -55,6 +55,15 @@ public class Play : IDisposable
     public static GameObject[] Enemies(string name) { return GameObject.FindGameObjectsWithTag("Enemy").Concat(GameObject.FindGameObjectsWithTag("Plane")).Where(e => e.name == name + "(Clone)").ToArray(); }
     public static GameObject[] Clones(string name) { return GameObject.FindGameObjectsWithTag("Bullet").Concat(GameObject.FindGameObjectsWithTag("Untagged")).Where(e => e.name == name + "(Clone)").ToArray(); }
 
+    // Leaves only these enemies on the field: the spawner stops and the others go.
+    public void Alone(params GameObject[] keep)
+    {
+        GameObject.Find("Spawner").SetActive(false);
+        foreach (GameObject enemy in GameObject.FindGameObjectsWithTag("Enemy").Concat(GameObject.FindGameObjectsWithTag("Plane")).Except(keep))
+            UnityEngine.Object.Destroy(enemy);
+        Engine.Frame();
+    }
+
     public void Dispose()
     {
         Console.SetOut(console);
