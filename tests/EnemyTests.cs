@@ -98,14 +98,16 @@ public class EnemyTests
         play.Alone();
         var soldier = (GameObject)Object.Instantiate(Game.Prefab("solider"), new Vector3(3, 0, 40), Quaternion.identity);
         play.Do("wait 0.02");
-        var states = Watch(play, soldier, () => Play.Clones("grenade").Length > 0, 300);
+        var states = Watch(play, soldier, () => Shield() < 1, 60);
         Assert.Equal(new[] { "Run", "GotoTargetRandom" }, states.Take(2));
-        Assert.Contains(states, s => s == "Attack" || s == "Crouch_Shoot" || s == "Shoot_mp5");
-        Assert.Equal("ThrowGrenade", states.Last());
-        Assert.True(Vector3.Distance(soldier.transform.position, Vector3.zero) < 6);
-        int shots = states.Count(s => s == "Attack" || s == "Crouch_Shoot" || s == "Shoot_mp5");
-        Assert.True(Shield() <= 1 - 0.002f * shots + 0.0001f);
+        Assert.Contains(states.Last(), new[] { "Attack", "Crouch_Shoot", "Shoot_mp5" });
+        Assert.Equal(0.998f, Shield(), 4);
         Dies(soldier, 1, "solider_dead");
+
+        soldier = (GameObject)Object.Instantiate(Game.Prefab("solider"), new Vector3(2, 0, 7), Quaternion.identity);
+        Watch(play, soldier, () => Play.Clones("grenade").Length > 0, 300);
+        Assert.Equal("ThrowGrenade", State(soldier));
+        Assert.True(Vector3.Distance(soldier.transform.position, Vector3.zero) < 6);
     }
 
     [Fact]

@@ -41,9 +41,8 @@ public class WeaponTests
     {
         using var play = Play.Level(1);
         play.Until(() => Play.Enemies("apache").Length == 2, 4);
-        play.Do("wait 0.02");
-        foreach (GameObject zip in Play.Enemies("zipCar1")) zip.SendMessage("ApplyDamage", 1, SendMessageOptions.RequireReceiver);
-        play.Do("wait 0.02", "missile", "wait 0.1");
+        play.Alone(Play.Enemies("apache"));
+        play.Do("missile", "wait 0.1");
         MissileScript missile = Play.Clones("missile").Single().GetComponent<MissileScript>();
         Assert.Equal(1, SpawEnemy.numMissileActive);
         var target = typeof(MissileScript).GetField("target", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -51,7 +50,7 @@ public class WeaponTests
         var locked = (GameObject)target.GetValue(missile);
         Assert.True(missile.Speed > 1500);
         play.Until(() => !locked, 4);
-        Assert.Equal(15, SpawEnemy.numEnemy);
+        Assert.Equal(45, SpawEnemy.numEnemy);
         play.Do("wait 0.02");
         Assert.Empty(Play.Clones("missile"));
         Assert.Equal(0, SpawEnemy.numMissileActive);
@@ -61,7 +60,7 @@ public class WeaponTests
     public void MissileWithNothingToLockOnFliesStraightAndIsGoneAfterSixSeconds()
     {
         using var play = Play.Level(1);
-        GameObject.Find("Spawner").SetActive(false);
+        play.Alone();
         play.Do("missile", "wait 0.1");
         Transform missile = Play.Clones("missile").Single().transform;
         Vector3 heading = missile.forward;
@@ -77,7 +76,7 @@ public class WeaponTests
     public void MissileBlastKillsTheSoldiersAroundAndThrowsThem()
     {
         using var play = Play.Level(1);
-        GameObject.Find("Spawner").SetActive(false);
+        play.Alone();
         foreach (var at in new[] { new Vector3(0, 0, 30), new Vector3(3, 0, 33), new Vector3(-3, 0, 32) })
             Object.Instantiate(Game.Prefab("solider"), at, Quaternion.identity);
         int numEnemy = SpawEnemy.numEnemy;
