@@ -177,7 +177,7 @@ public static class Game
         Hidden(Child(canvas, "GroupGameWin"));
         Hidden(Child(canvas, "GroupGameOver"));
         new GameObject("CONTROLFREAK");
-        Box<Collider>(new GameObject("Ground"), new Vector3(0, -1, 0), new Vector3(20000, 2, 20000));
+        Box<Collider>(new GameObject("Ground"), new Vector3(0, -1, 0), new Vector3(60000, 2, 60000));
 
         var player = new GameObject("Player");
         EnemyDamage damage = Box<EnemyDamage>(player, new Vector3(0, 1, 0), new Vector3(3, 3, 3), "Player");
