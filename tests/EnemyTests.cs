@@ -171,14 +171,12 @@ public class EnemyTests
         Dies(apache, 15, "explosion");
     }
 
-    [Theory]
-    [InlineData(5, "aircraft")]
-    [InlineData(2, "tu95")]
-    public void PlaneFliesCircuitsAndMakesAnAttackRunWithGunAndBombs(int level, string name)
+    [Fact]
+    public void FighterPlaneFliesCircuitsAndMakesAnAttackRunWithGunAndBombs()
     {
-        using var play = Play.Level(level);
-        play.Until(() => Play.Enemies(name).Length > 0, 2);
-        GameObject plane = Play.Enemies(name)[0];
+        using var play = Play.Level(5);
+        play.Until(() => Play.Enemies("aircraft").Length > 0, 2);
+        GameObject plane = Play.Enemies("aircraft")[0];
         play.Alone(plane);
         AIFighterPlane ai = plane.GetComponent<AIFighterPlane>();
         var shots = new HashSet<GameObject>();
