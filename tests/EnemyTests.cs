@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -59,11 +60,35 @@ public class EnemyTests
         Assert.Equal(new[] { "GotoNear", "GotoTarget", "Attack" }, states);
         Assert.True(Vector3.Distance(start, zip.transform.position) > 10);
         Assert.True(Play.Enemies("solider").Length >= 5);
+        Transform player = GameObject.FindWithTag("Player").transform, gun = zip.GetComponent<AIZipCar>().gun.transform;
+        player.position = new Vector3(10, 0, 0);
+        play.Do("wait 0.1");
+        Assert.Equal("Start", State(Play.Enemies("solider").Last()));
         var burst = Shots("bullet", zip, 30, true);
         Assert.NotEmpty(burst);
+        Assert.True(Vector3.Angle(gun.forward, player.position + new Vector3(0, 1.5f, 0) - gun.position) < 1);
         burst.UnionWith(Shots("bullet", zip, 1.5f));
         Assert.Equal(8, burst.Count);
         Dies(zip, 5, "explosion");
+    }
+
+    // Start must end wherever the enemy comes in, even beside the player, and the enemy sets off facing its point.
+    [Theory]
+    [InlineData("tank", 0, 0, 30)]
+    [InlineData("zipCar1", 3, 0, 0)]
+    [InlineData("zipCar2", 0, 0, 3)]
+    [InlineData("apache", 40, 14, 100)]
+    [InlineData("aircraft", 40, 30, 120)]
+    public async Task EnemySetsOffTowardItsPointWhereverItComesIn(string prefab, float x, float y, float z)
+    {
+        using var play = Play.Level(1);
+        play.Alone();
+        var enemy = (GameObject)Object.Instantiate(Game.Prefab(prefab), new Vector3(x, y, z), Quaternion.identity);
+        Task frame = Task.Run(() => play.Do("wait 0.02"));
+        Assert.Same(frame, await Task.WhenAny(frame, Task.Delay(10000)));
+        Vector3 toPoint = (Vector3)Field(enemy.GetComponent<MonoBehaviour>(), "targetPos") - enemy.transform.position, forward = enemy.transform.forward;
+        toPoint.y = forward.y = 0;
+        Assert.True(Vector3.Angle(forward, toPoint) < 1);
     }
 
     [Fact]

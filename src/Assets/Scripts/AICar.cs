@@ -42,7 +42,8 @@ public class AICar : MonoBehaviour {
 		Vector3 targetDir = target.transform.position + targetPos - transform.position;
 		float angle = SignedAngleBetween(targetDir, targetPos,Vector3.up);
 		
-		while( targetPos.magnitude < 25 || ( angle > -12 && angle < 12) ) {
+		int tries = 0;
+		while( (targetPos.magnitude < 25 || ( angle > -12 && angle < 12)) && tries++ < 1000) {
 			targetPos = new Vector3(Random.Range(-10,10) * 4,0,Random.Range(-10,10) * 4); 
 			targetDir = target.transform.position + targetPos - transform.position;
 			angle = SignedAngleBetween(targetDir, targetPos,Vector3.up);
@@ -52,7 +53,7 @@ public class AICar : MonoBehaviour {
 		
 		direction = targetPos - transform.position;
 		direction.Normalize();
-		transform.LookAt(direction);
+		transform.LookAt(transform.position + direction);
 		timeRandom = Random.Range(1f,4f);
 		
 		distanceAddSolider = 8;

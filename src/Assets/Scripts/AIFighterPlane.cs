@@ -29,7 +29,7 @@ public class AIFighterPlane : MonoBehaviour {
 		
 		dir = targetPos - transform.position;
 		dir.y = 0;
-		transform.LookAt(dir);
+		transform.LookAt(transform.position + dir);
 		state = State.GotoTarget;
 		time = 6;
 		

@@ -24,6 +24,7 @@ public class AISolider : MonoBehaviour {
 	
 	Vector3 direction;
 	bool isDead = false;
+	bool fromCar = false;
 	
 	public AudioClip sound;
 	public AudioClip soundDie;
@@ -49,12 +50,14 @@ public class AISolider : MonoBehaviour {
 		target = GameObject.FindWithTag("Player");
 		GetComponent<Animation>().Play("run");
 		
-		state = State.Run;
+		if(!fromCar)
+			state = State.Run;
 	}
 	
 	public void setStartState(Vector3 dir) {
 		posRandom = transform.position + dir;
 		state = State.Start;
+		fromCar = true;
 	}
 	
 	void gotoTarget() {

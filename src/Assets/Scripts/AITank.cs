@@ -37,7 +37,8 @@ public class AITank : MonoBehaviour {
 		Vector3 targetDir = target.transform.position + targetPos - transform.position;
 		float d = Vector3.Dot(targetDir, targetPos);
 		
-		while( targetPos.magnitude < 68 || d > 0) {
+		int tries = 0;
+		while( (targetPos.magnitude < 68 || d > 0) && tries++ < 1000) {
 			targetPos = new Vector3(Random.Range(-20,20) * 4,0,Random.Range(-20,20) * 4); 
 			targetDir = target.transform.position + targetPos - transform.position;
 			d = Vector3.Dot(targetDir, targetPos);
@@ -47,7 +48,7 @@ public class AITank : MonoBehaviour {
 		
 		direction = targetPos - transform.position;
 		direction.Normalize();
-		transform.LookAt(direction);
+		transform.LookAt(transform.position + direction);
 		timeRandom = Random.Range(1f,4f);
 		
 		SpawEnemy.numEnemy += 10;

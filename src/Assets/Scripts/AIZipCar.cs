@@ -30,7 +30,8 @@ public class AIZipCar : MonoBehaviour {
 
         float angle = SignedAngleBetween(distance, targetPos, Vector3.up);
 
-        while (targetPos.magnitude < 25 || (angle > -12 && angle < 12))
+        int tries = 0;
+        while ((targetPos.magnitude < 25 || (angle > -12 && angle < 12)) && tries++ < 1000)
         {
             targetPos = new Vector3(Random.Range(-10, 10) * 4, 0, Random.Range(-10, 10) * 4);
             distance = (target.transform.position + targetPos) - transform.position;
@@ -40,7 +41,7 @@ public class AIZipCar : MonoBehaviour {
         targetPos = target.transform.position + targetPos;        
         direction = (targetPos - transform.position);
         direction.Normalize();
-        transform.LookAt(direction);        
+        transform.LookAt(transform.position + direction);        
 
         timeRandom = Random.Range(1f, 4f);
         
@@ -67,7 +68,7 @@ public class AIZipCar : MonoBehaviour {
 
     private IEnumerator moveToShoot()
     {
-        gun.transform.LookAt((target.transform.position - transform.position) + new Vector3(0, 1.5f,0));
+        gun.transform.LookAt(target.transform.position + new Vector3(0, 1.5f,0));
         
         yield return new WaitForSeconds(1f);
 

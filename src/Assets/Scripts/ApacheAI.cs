@@ -38,7 +38,7 @@ public class ApacheAI : MonoBehaviour {
 
         dir = targetPos - transform.position;
         dir.y = 0;
-        transform.LookAt(dir);
+        transform.LookAt(transform.position + dir);
 
         lastForward = transform.forward;
 
