@@ -70,7 +70,7 @@ public class MissileScript : MonoBehaviour {
 
         if (target)
         {
-            Vector3 targetDir = target.transform.position - ((Component)transform).transform.position + target.transform.forward * 3.5f;
+            Vector3 targetDir = target.transform.position - transform.position + target.transform.forward * 3.5f;
 
 
             Quaternion tempRot = Quaternion.LookRotation(targetDir);
