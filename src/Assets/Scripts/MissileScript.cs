@@ -42,7 +42,7 @@ public class MissileScript : MonoBehaviour {
 	void FixedUpdate () {
         if (target == null)
         {
-            float luongsiso = int.MaxValue;
+            float nearestDistance = int.MaxValue;
             GameObject[] plane = GameObject.FindGameObjectsWithTag("Plane");
 
             if (plane.Length > 0)
@@ -53,12 +53,12 @@ public class MissileScript : MonoBehaviour {
                     float dotdirect = Vector3.Dot(dir.normalized, transform.forward);
                     if (dotdirect > targetlockdirection)
                     {
-                        float khoangthatsu = dir.magnitude;
-                        if (distanceLock > khoangthatsu)
+                        float distance = dir.magnitude;
+                        if (distanceLock > distance)
                         {
-                            if (luongsiso > khoangthatsu)
+                            if (nearestDistance > distance)
                             {
-                                luongsiso = khoangthatsu;
+                                nearestDistance = distance;
                                 target = plane[i];
                             }
                             locked = true;
