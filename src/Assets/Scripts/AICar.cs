@@ -163,7 +163,7 @@ public class AICar : MonoBehaviour {
 
 	}
 	
-	void ApplyDamage(int damae) {
+	void ApplyDamage(int damage) {
 		GameObject obj = (GameObject) Instantiate(effect,transform.position, transform.rotation);
 		Destroy(gameObject);
 		Destroy(obj, 8);

@@ -223,7 +223,7 @@ public class AITank : MonoBehaviour {
 		}
 	}
 	
-	void ApplyDamage(int damae) {
+	void ApplyDamage(int damage) {
 		GameObject obj = (GameObject) Instantiate(tank_dead,transform.position, transform.rotation * Quaternion.Euler(new Vector3(0,180,0)));
 		
 		
