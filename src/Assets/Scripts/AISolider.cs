@@ -75,7 +75,7 @@ public class AISolider : MonoBehaviour {
 		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(direction), Time.deltaTime);
 	}
 	
-	void runToTarget2() {
+	void runToTarget() {
 		direction = target.transform.position - transform.position;
 		direction.y = 0;
 		
@@ -233,7 +233,7 @@ public class AISolider : MonoBehaviour {
 		switch(state) {
 		case State.Start : goOutTheZipCar(); break;
 		case State.Run : gotoTarget(); break;
-		case State.RunToTarget : runToTarget2(); break;
+		case State.RunToTarget : runToTarget(); break;
 		case State.GotoTargetRandom : gotoTargetRandom(); break;
 		case State.Attack : 
 		case State.Crouch_Shoot : 
