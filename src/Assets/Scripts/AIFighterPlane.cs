@@ -105,9 +105,9 @@ public class AIFighterPlane : MonoBehaviour {
 				Vector3 f = transform.forward;
 				f.y = 0;
 				
-				float timeAngle = Vector2.Angle(new Vector2(dir.x, dir.z), new Vector2(f.x,f.z));
+				float turnAngle = Vector2.Angle(new Vector2(dir.x, dir.z), new Vector2(f.x,f.z));
 				
-				if(timeAngle < 6)
+				if(turnAngle < 6)
 					flystraight = true;
 			}
 			else {
