@@ -75,8 +75,7 @@ public class MiniGunScript : MonoBehaviour {
 
             Vector3 fwd = new Vector3(Random.Range(-noise, noise), Random.Range(-noise, noise), Random.Range(-noise, noise)) / 200;
             Vector3 force = transform.TransformDirection(Vector3.forward + fwd);
-            Quaternion rot = transform.rotation;
-            GameObject bullet = (GameObject)Instantiate(missile, transform.position, rot);
+            GameObject bullet = (GameObject)Instantiate(missile, transform.position, transform.rotation);
 
             if (bullet.GetComponent<PlayerDamage>())
             {

@@ -73,8 +73,7 @@ public class MissileScript : MonoBehaviour {
             Vector3 targetDir = target.transform.position - transform.position + target.transform.forward * 3.5f;
 
 
-            Quaternion tempRot = Quaternion.LookRotation(targetDir);
-            transform.rotation = tempRot;
+            transform.rotation = Quaternion.LookRotation(targetDir);
 
             //mat nguoi choi, bi an mat khoi tam nguoi choi thi dung lai
             Vector3 dir2 = (target.transform.position - transform.position).normalized;  
