@@ -154,9 +154,9 @@ public class AIZipCar : MonoBehaviour {
     {
 
         //go away all player
-        Vector3 distance = transform.position - target.transform.position;
-        distance.y = 0;
-        if (distance.magnitude < 10)
+        Vector3 _distance = transform.position - target.transform.position;
+        _distance.y = 0;
+        if (_distance.magnitude < 10)
         {
             direction = transform.right + direction;
             direction.Normalize();
